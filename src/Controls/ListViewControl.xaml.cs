@@ -1,0 +1,5 @@
+using System.Windows.Controls;
+
+namespace MOD.Controls {
+    public partial class ListViewControl : ListView { public ListViewControl() { InitializeComponent(); } }
+}

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using MOD.Converters;
+using MOD.Properties;
+using MODAPI;
+using MODAPI.SPD;
+using System.Windows.Controls;
+
+namespace MOD.Controls {
+    /// <summary>
+    /// Holds one timing profile row; the constructor fills speed, CL, RCD, RAS and RP in argument
+    /// order.
+    /// </summary>
+    internal struct TimingRow<T1, T2, T3, T4, T5> {
+        public T1 Speed;
+        public T2 CL;
+        public T3 RCD;
+        public T4 RAS;
+        public T5 RP;
+
+        public TimingRow(T1 i1, T2 i2, T3 i3, T4 i4, T5 i5) {
+            this.Speed = i1;
+            this.CL = i2;
+            this.RCD = i3;
+            this.RAS = i4;
+            this.RP = i5;
+        }
+    }
+
+    /// <summary>
+    /// Interaction logic for ModuleInfo.xaml
+    /// </summary>
+    public partial class ModuleInfo : UserControl {
+        private Module module;
+
+        public ModuleInfo() { InitializeComponent(); }
+
+        public Module Module {
+            get { return module; }
+            // Every grid is rebuilt from the new module, so value must not be null.
+            set {
+                module = value;
+
+                var info = new Dictionary<string, string>();
+                // Dictionary.Add throws on a duplicate or null key, so each label resource must
+                // exist and be distinct.
+                if (module.HasLeds) {
+                    info.Add(Properties.Resources.ResourceManager.GetString("FirmwareLabel"), module.Leds.FirmwareVersion);
+                    info.Add(Properties.Resources.ResourceManager.GetString("LedVersionLabel"), $"Gen {module.Spd.Byte[423]}");
+                }
+                info.Add(Properties.Resources.ResourceManager.GetString("DeviceTypeLabel"), module.Spd.ModuleType.ToString());
+                info.Add(Properties.Resources.ResourceManager.GetString("CapacityLabel"), new ByteConverter().Convert(module.Spd.Capacity, typeof(string), null, null).ToString());
+                info.Add(Properties.Resources.ResourceManager.GetString("PartNumberLabel"), module.Spd.PartNumber);
+                info.Add(Properties.Resources.ResourceManager.GetString("BanksLabel"), module.Spd.Banks.ToString());
+                info.Add(Properties.Resources.ResourceManager.GetString("RanksLabel"), module.Spd.Ranks.ToString());
+                info.Add(Properties.Resources.ResourceManager.GetString("MemoryBusWidthLabel"), module.Spd.BusWidth.ToString());
+
+                dgInfo.ItemsSource = info;
+
+                // Select is deferred, so the module's timings are read when the grid enumerates
+                // them, not here.
+                var jedec = module.Spd.Jedec.Timing.Select(jedec1 => new TimingRow<double, int, int, int, int>(jedec1.Clock, jedec1.CAS, jedec1.RCD, jedec1.RAS, jedec1.RPD));
+                dgJedec.ItemsSource = jedec;
+
+                if (module.Spd.SupportsXmp) {
+                    var xmp1 = module.Spd.XmpCertified.Timing.Select(profile => new TimingRow<double, int, int, int, int>(profile.Clock, profile.CAS, profile.RCD, profile.RAS, profile.RPD));
+                    dgXmp.ItemsSource = xmp1;
+                    // Count() runs the query a second time; Hidden keeps the layout space of an
+                    // empty section.
+                    headerXmp.Visibility = dgXmp.Visibility = xmp1.Count() > 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+
+                    // Extreme profiles whose clock is infinite are left out, and the section hides
+                    // if none remain.
+                    var xmp2 = module.Spd.XmpExtreme.Timing.Where(profile => !double.IsInfinity(profile.Clock)).Select(profile => new TimingRow<double, int, int, int, int>(profile.Clock, profile.CAS, profile.RCD, profile.RAS, profile.RPD));
+                    dgExtreme.ItemsSource = xmp2;
+                    headerExtreme.Visibility = dgExtreme.Visibility = xmp2.Count() > 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+                } else {
+                    headerXmp.Visibility = dgXmp.Visibility = System.Windows.Visibility.Hidden;
+                    headerExtreme.Visibility = dgExtreme.Visibility = System.Windows.Visibility.Hidden;
+                }
+            }
+        }
+    }
+}
