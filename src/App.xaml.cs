@@ -70,14 +70,14 @@ namespace MOD
             // load settings
             // load modules from settings
             // Sync model with configuration;
-            if (Properties.Settings.Default.Modules == null)
+            if (MOD.Properties.Settings.Default.Modules == null)
             {
-                Properties.Settings.Default.Modules = new System.Collections.ObjectModel.ObservableCollection<IModuleConfiguration>();
+                MOD.Properties.Settings.Default.Modules = new System.Collections.ObjectModel.ObservableCollection<IModuleConfiguration>();
             }
             // A configuration entry is keyed by SystemIndex, its position in motherboard.Modules.
             // With saved indexes {0,1,2,3} and two modules detected, 2 and 3 are dropped; with
             // saved {0} and two detected, 1 is added.
-            IEnumerable<int> configurationIndexes = Properties.Settings.Default.Modules.Select(index => index.SystemIndex);
+            IEnumerable<int> configurationIndexes = MOD.Properties.Settings.Default.Modules.Select(index => index.SystemIndex);
             IEnumerable<int> systemIndexes = Enumerable.Range(0, motherboard.Modules.Count);
 
             // Both queries are lazy and read the settings collection; they must be copied into
@@ -88,7 +88,7 @@ namespace MOD
 
             foreach (int index in obsoleteConfiguration)
             {
-                Properties.Settings.Default.Modules.Remove(Properties.Settings.Default.Modules.Where(x=> x.SystemIndex == index).FirstOrDefault());// remove from config.
+                MOD.Properties.Settings.Default.Modules.Remove(MOD.Properties.Settings.Default.Modules.Where(x=> x.SystemIndex == index).FirstOrDefault());// remove from config.
             }
 
             // New Modules Found
@@ -100,30 +100,30 @@ namespace MOD
 
                     // Entries added earlier in this loop are counted too. A clash gets a single "
                     // NEW" suffix, and the detected module is renamed to match its configuration.
-                    int count = Properties.Settings.Default.Modules.Where(x => x.Name == name).Count();
+                    int count = MOD.Properties.Settings.Default.Modules.Where(x => x.Name == name).Count();
                     if (count > 0)  // module name already taken
                     {
                         name = name + " NEW";
                         motherboard.Modules[id].Name = name;
                     }
                     // add new configuration
-                    Properties.Settings.Default.Modules.Add(new ModuleConfiguration(id, name));
+                    MOD.Properties.Settings.Default.Modules.Add(new ModuleConfiguration(id, name));
                 }
             }
 
             // Settings are written only when the sync changed them.
             if ((newMemoryModules.Count() > 0) || (obsoleteConfiguration.Count() > 0))
-                Properties.Settings.Default.Save();
+                MOD.Properties.Settings.Default.Save();
 
             // sync up names.
-            foreach (var mod in Properties.Settings.Default.Modules)
+            foreach (var mod in MOD.Properties.Settings.Default.Modules)
             {
                 // After the sync every saved SystemIndex is within motherboard.Modules, and saved
                 // names override detected ones.
                 motherboard.Modules[mod.SystemIndex].Name = mod.Name;
             }
 
-            var indexes = Properties.Settings.Default.Modules.Select(x => x.SystemIndex);
+            var indexes = MOD.Properties.Settings.Default.Modules.Select(x => x.SystemIndex);
             // Modules follows the order of the saved configuration, not the system index order.
             Modules = new List<Module>(indexes.Count());
             foreach (var index in indexes)
@@ -136,7 +136,7 @@ namespace MOD
             LedModules = Modules.Where(mod => mod.HasLeds).ToList();
 
             // init complete, listen to events
-            Properties.Settings.Default.PropertyChanged += Default_PropertyChanged;
+            MOD.Properties.Settings.Default.PropertyChanged += Default_PropertyChanged;
         }
 
         private void Domain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
@@ -168,7 +168,7 @@ namespace MOD
             // Turning SoftwareClock on or off switches host sync on every LED module.
             if (e.PropertyName == "SoftwareClock")
             {
-                if (Properties.Settings.Default.SoftwareClock)
+                if (MOD.Properties.Settings.Default.SoftwareClock)
                     this.RunModuleSync();
                 else
                     this.StopModuleSync();
@@ -310,6 +310,14 @@ namespace MOD
             void SetRelativePath([MarshalAs(UnmanagedType.LPWStr)]string pszPathRel, int dwReserved);
             void Resolve(IntPtr hwnd, int fFlags);
             void SetPath([MarshalAs(UnmanagedType.LPWStr)]string pszFile);
+        }
+
+        /// <summary>
+        /// The shell's link object; CreateShortcut drives it through IShellLink and IPersistFile.
+        /// </summary>
+        [ComImport, Guid("00021401-0000-0000-C000-000000000046")]
+        internal class ShellLink
+        {
         }
         #endregion
 

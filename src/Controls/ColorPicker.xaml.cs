@@ -10,8 +10,6 @@ namespace MOD.Controls
 	using System.Windows.Controls.Primitives;
 	using System.Windows.Media.Imaging;
 
-	public delegate void ColorChangedEventHandler(Color color);
-
 	/// <summary>
 	/// Interaction logic for ColorPicker.xaml
 	/// </summary>
