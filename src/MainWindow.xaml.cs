@@ -29,6 +29,7 @@ namespace MOD
             // process.
             motherboard = Motherboard.Instance;  
             InitializeComponent();
+            lblVersion.Text = "Version " + typeof(MainWindow).Assembly.GetName().Version;
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
@@ -125,6 +126,14 @@ namespace MOD
         private void btnAbout_Click(object sender, RoutedEventArgs e)
         {
             tabAbout.IsSelected = true;
+        }
+
+        private void chkStartWithWindows_Click(object sender, RoutedEventArgs e)
+        {
+            if (chkStartWithWindows.IsChecked == true)
+                App.CreateShortcut();
+            else
+                App.DeleteShortcut();
         }
         #endregion
 
