@@ -76,6 +76,10 @@ namespace MOD.Controls.Led
             cboZones.DisplayMemberPath = "Key";
             cboZones.SelectedValuePath = "Value";
             cboZones.SelectedIndex = 0;
+
+            // Passing true also delivers the mouse-up that the slider's thumb and track have
+            // already marked handled, so the brightness reaches the configuration.
+            sldBrightness.AddHandler(Slider.MouseLeftButtonUpEvent, new MouseButtonEventHandler(sldBrightness_MouseUp), true);
         }
 
         /// <summary>
@@ -103,11 +107,13 @@ namespace MOD.Controls.Led
         private void LedSelector_Loaded(object sender, RoutedEventArgs e)
         {
             Properties.Settings.Default.PropertyChanged += Default_PropertyChanged;
+            Microsoft.Win32.SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
         }
 
         private void LedSelector_Unloaded(object sender, RoutedEventArgs e)
         {
             Properties.Settings.Default.PropertyChanged -= Default_PropertyChanged;
+            Microsoft.Win32.SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
         }
 
         private void Default_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -132,6 +138,9 @@ namespace MOD.Controls.Led
                 if (Properties.Settings.Default.LedsEnabled)
                 {
                     tglDisableLights.IsChecked = false;
+                    // Switching off clears LedsEnabled; it is kept so that the resume turns the
+                    // lights back on.
+                    Properties.Settings.Default.LedsEnabled = true;
                 }
             }
             else if (e.Mode == Microsoft.Win32.PowerModes.Resume)
@@ -997,7 +1006,7 @@ namespace MOD.Controls.Led
                     {
                         for (int i = 0; i < 8; i++)
                         {
-                            Ddr4EneGen2.SetBrightness(modules, (byte)Math.Pow(2.0, i), moduleConfig.UserModeConfiguration.Brightness[i], true);
+                            module.Leds.SetBrightness((byte)Math.Pow(2.0, i), moduleConfig.UserModeConfiguration.Brightness[i], true);
                         }
                     }
                     else
