@@ -12,11 +12,11 @@ namespace MOD.Controls {
     /// order.
     /// </summary>
     internal struct TimingRow<T1, T2, T3, T4, T5> {
-        public T1 Speed;
-        public T2 CL;
-        public T3 RCD;
-        public T4 RAS;
-        public T5 RP;
+        public T1 Speed { get; }
+        public T2 CL { get; }
+        public T3 RCD { get; }
+        public T4 RAS { get; }
+        public T5 RP { get; }
 
         public TimingRow(T1 i1, T2 i2, T3 i3, T4 i4, T5 i5) {
             this.Speed = i1;
