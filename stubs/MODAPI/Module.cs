@@ -78,7 +78,8 @@ namespace MODAPI
                 {
                     temperatureTimer = new Timer(PollTemperature);
                 }
-                temperatureTimer.Change(value > 0 ? value : Timeout.Infinite, value > 0 ? value : Timeout.Infinite);
+                int period = value > 0 ? value : Timeout.Infinite;
+                temperatureTimer.Change(period, period);
             }
         }
 
