@@ -60,6 +60,9 @@ namespace MOD
             tmrLog.Interval = TimeSpan.FromSeconds(Properties.Settings.Default.TemperatureFileUpdateRate);
             tmrLog.IsEnabled = Properties.Settings.Default.LogTempToFile;
             Properties.Settings.Default.PropertyChanged += Default_PropertyChanged;
+            // A saved ShowTemperatureWidget shows the widget again, also when the window starts hidden.
+            if (Properties.Settings.Default.ShowTemperatureWidget)
+                ShowTemperatureWidget();
 
             // A start through the startup shortcut keeps the window hidden.
             if (App.LaunchedFromStartup)
@@ -72,7 +75,12 @@ namespace MOD
         {
             // The widget is a separate window; with the default OnLastWindowClose shutdown it
             // would keep the app alive.
-            if (tempWidget != null) { tempWidget.Close(); } // Close the temp widget.
+            // Its place is stored first, as when it is switched off, so the Save below keeps it.
+            if (tempWidget != null)
+            {
+                Properties.Settings.Default.TemperatureWidgetLocation = new System.Drawing.Point((int)tempWidget.Left, (int)tempWidget.Top);
+                tempWidget.Close(); // Close the temp widget.
+            }
             // Saves settings changed during the session, including the widget location.
             Properties.Settings.Default.Save();
             Properties.Settings.Default.PropertyChanged -= Default_PropertyChanged;
