@@ -212,7 +212,7 @@ namespace MOD
             {
                 UseShellExecute = true,
                 WorkingDirectory = Environment.CurrentDirectory,
-                FileName = Process.GetCurrentProcess().ProcessName,
+                FileName = Process.GetCurrentProcess().MainModule.FileName,
                 Verb = "runas",
                 Arguments = "runas " + String.Join(" ", args)
             };
