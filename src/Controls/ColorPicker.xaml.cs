@@ -56,10 +56,10 @@ namespace MOD.Controls
 		{
 			if (ColorChanged != null)
 			{
-				// Each handler runs through BeginInvoke on a pool thread, so handlers must marshal
-				// to the dispatcher before touching UI.
+				// Each handler runs in turn on the calling thread, so every handler sees the
+				// colours in the order they were set.
 				foreach (ColorChangedEventHandler h in ColorChanged.GetInvocationList())
-					h.BeginInvoke(color, null, null);
+					h(color);
 			}
 		}
 
@@ -188,9 +188,9 @@ namespace MOD.Controls
 			Canvas.SetLeft(thumbHue, newX);
 			Canvas.SetTop(thumbHue, newY);
 
-			// Get RGB of color wheel bitmap that mathes current location
-			int xx = (int)(newX * colorWheel.Source.Width / wheelLayout.ActualWidth);
-			int yy = (int)(newY * colorWheel.Source.Height / wheelLayout.ActualHeight);
+			// Get RGB of color wheel bitmap that mathes the thumb's centre on the ring
+			int xx = (int)((xCenter + dx) * colorWheel.Source.Width / wheelLayout.ActualWidth);
+			int yy = (int)((yCenter + dy) * colorWheel.Source.Height / wheelLayout.ActualHeight);
 			CroppedBitmap selectedPixel = new CroppedBitmap(colorWheel.Source as BitmapSource, new Int32Rect(xx, yy, 1, 1));
 			byte[] pixels = new byte[4];
 			selectedPixel.CopyPixels(pixels, 4, 0);
