@@ -119,15 +119,15 @@ namespace MOD.Controls.Led
         private void Default_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only the switch of SoftwareClock to on while SyncAll is set matters here. The combo
-            // box is updated through the Dispatcher because the settings change may be raised off
-            // the UI thread.
+            // box and the controls are updated through the Dispatcher because the settings change
+            // may be raised off the UI thread.
             if (e.PropertyName == "SoftwareClock" && Properties.Settings.Default.SoftwareClock && Properties.Settings.Default.SyncAll)
             {
                 Dispatcher.Invoke(() =>
                 {
                     cboModules.Text = "Sync All";
+                    SyncAll();
                 });
-                SyncAll();
             }
         }
 
@@ -263,8 +263,16 @@ namespace MOD.Controls.Led
                     SetModuleToMatchSettings(module);
                 }
                 // Selecting index 0 raises cboModules_SelectionChanged, which loads the first
-                // module's settings into the controls.
-                cboModules.SelectedIndex = 0;
+                // module's settings into the controls. If it is already selected, no event is
+                // raised, so the controls are loaded directly.
+                if (cboModules.SelectedIndex == 0)
+                {
+                    SetControlToMatchModule(selectedModules[0]);
+                }
+                else
+                {
+                    cboModules.SelectedIndex = 0;
+                }
             }
             if (Properties.Settings.Default.SoftwareClock)
             {
@@ -446,10 +454,15 @@ namespace MOD.Controls.Led
             colorPicker.Color = System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
             cboPatterns.SelectedValue = selectedPattern;
             // GetValueOrDefault yields an empty pair when no pattern is selected, so pattern is
-            // then null. The pattern lists are comma-separated strings tested with Contains, so
-            // any name that is a substring of a list counts as a member. For example, "Shift"
-            // matches inside "Gradient Shift".
+            // then null and the pattern-dependent controls are left as they are. The pattern lists
+            // are comma-separated strings tested with Contains, so any name that is a substring
+            // of a list counts as a member. For example, "Shift" matches inside "Gradient Shift".
             KeyValuePair<string, byte> value = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault(); var pattern = value.Key; sldBrightness.Value = brightness;
+            if (pattern == null)
+            {
+                ControlChangedEnabled = true;
+                return;
+            }
             if (speedEnabledPatterns.Contains(pattern))
             {
                 sldSpeed.Value = ((int)sldSpeed.Maximum - (int)sldSpeed.Minimum) * (MAX_PATTERN_SPEED - speed) / MAX_PATTERN_SPEED + (int)sldSpeed.Minimum;
@@ -998,7 +1011,7 @@ namespace MOD.Controls.Led
                 IModuleConfiguration moduleConfig = GetConfiguration(module);
                 if (moduleConfig.PatternMode == PatternMode.Standard)
                 {
-                    module.Leds.SetBrightness(selectedZone, moduleConfig.StandardModeConfiguration.Brightness, true);                                               
+                    module.Leds.SetBrightness(0xff, moduleConfig.StandardModeConfiguration.Brightness, true);
                 }
                 else
                 {
@@ -1062,8 +1075,16 @@ namespace MOD.Controls.Led
                 formatter.Binder = new ModuleSettingsBinder();
                 using (Stream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    // The loaded collection replaces all module configurations.
-                    Properties.Settings.Default.Modules = (ObservableCollection<IModuleConfiguration>)formatter.Deserialize(stream);
+                    // The loaded collection replaces all module configurations. A file that can't
+                    // be read as one leaves them as they are.
+                    try
+                    {
+                        Properties.Settings.Default.Modules = (ObservableCollection<IModuleConfiguration>)formatter.Deserialize(stream);
+                    }
+                    catch (Exception exception)
+                    {
+                        System.Windows.MessageBox.Show(exception.Message);
+                    }
                 }
             }
             // The flag is cleared whether or not a file was chosen, so the current settings are
