@@ -97,12 +97,13 @@ namespace MOD
             {
                 // The file is opened in append mode and closed on every tick. Each line holds the
                 // time, "DIMM" with the module name, the temperature and the unit.
-                StreamWriter sw = new StreamWriter(new FileStream(Properties.Settings.Default.TemperaturFilePath, FileMode.Append, FileAccess.Write, FileShare.Write));
-                foreach (Module item in App.TemperatureModules)
+                using (StreamWriter sw = new StreamWriter(new FileStream(Properties.Settings.Default.TemperaturFilePath, FileMode.Append, FileAccess.Write, FileShare.Write)))
                 {
-                    sw.WriteLine(string.Format("{0},DIMM{1},{2},{3}", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"), item.Name, item.Temperature, "Celsius"));
+                    foreach (Module item in App.TemperatureModules)
+                    {
+                        sw.WriteLine(string.Format("{0},DIMM{1},{2},{3}", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"), item.Name, item.Temperature, "Celsius"));
+                    }
                 }
-                sw.Close();
             }
             catch (Exception exception)
             {

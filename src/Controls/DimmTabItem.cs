@@ -36,8 +36,8 @@ namespace MOD.Controls
             if (module.HasLeds)
             {
                 var led_color = module.Leds.Color;
-                // Alpha is dropped; only RGB reaches the brush.
-                header.Color.Fill = new SolidColorBrush(Color.FromRgb(led_color.R, led_color.G, led_color.B));
+                // Painted as a colour change is, so zero alpha shows the rainbow brush.
+                Leds_ColorChanged(led_color);
 
                 module.Leds.ColorChanged += Leds_ColorChanged;
             }

@@ -116,11 +116,16 @@ namespace MOD.Controls {
             public object Item;
         }
 
+        /// <summary>
+        /// Dropping on the list moves the item there from its source list, as on the header.
+        /// </summary>
         private void List_Drop(object sender, DragEventArgs e) {
-            if (e.Data.GetDataPresent("Item")) {
-                var item = e.Data.GetData("Item") as ListBoxItem;
+            if (e.Data.GetDataPresent(typeof(DragData))) {
+                var dragData = (DragData)e.Data.GetData(typeof(DragData));
 
-                (sender as ListBox).Items.Add(item);
+                dragData.Source.Items.Remove(dragData.Item);
+                (sender as ListBox).Items.Add(dragData.Item);
+                OnItemsChanged();
             }
         }
 
