@@ -29,8 +29,8 @@ namespace MOD
 
             // The process name comes from the entry assembly's file name, so this process is in
             // the count; more than one means another copy is already running.
-            int mod2Processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(System.Reflection.Assembly.GetEntryAssembly().Location)).Length;
-            if (mod2Processes > 1)
+            int instanceCount = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(System.Reflection.Assembly.GetEntryAssembly().Location)).Length;
+            if (instanceCount > 1)
             {
                 MessageBox.Show("Another instance of MOD is already running.", "Contoso MOD Utility");
                 Process.GetCurrentProcess().Kill();
