@@ -225,8 +225,8 @@ namespace MOD.Controls.Led
             }
             set
             {
-                Visibility value1 = value ? Visibility.Visible : Visibility.Hidden;
-                cboModules.Visibility = tglPatternMode.Visibility = cboPatterns.Visibility = cboZones.Visibility = sldBrightness.Visibility = lblSpeed.Visibility = sldSpeed.Visibility = colorPicker.Visibility = headerModule.Visibility = headerPattern.Visibility = headerBrightness.Visibility = headerPatternMode.Visibility = headerZone.Visibility = headerColor.Visibility = cmdRestartPatterns.Visibility = value1;
+                Visibility visibility = value ? Visibility.Visible : Visibility.Hidden;
+                cboModules.Visibility = tglPatternMode.Visibility = cboPatterns.Visibility = cboZones.Visibility = sldBrightness.Visibility = lblSpeed.Visibility = sldSpeed.Visibility = colorPicker.Visibility = headerModule.Visibility = headerPattern.Visibility = headerBrightness.Visibility = headerPatternMode.Visibility = headerZone.Visibility = headerColor.Visibility = cmdRestartPatterns.Visibility = visibility;
             }
         }
 
@@ -457,7 +457,8 @@ namespace MOD.Controls.Led
             // then null and the pattern-dependent controls are left as they are. The pattern lists
             // are comma-separated strings tested with Contains, so any name that is a substring
             // of a list counts as a member. For example, "Shift" matches inside "Gradient Shift".
-            KeyValuePair<string, byte> value = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault(); var pattern = value.Key; sldBrightness.Value = brightness;
+            string pattern = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault().Key;
+            sldBrightness.Value = brightness;
             if (pattern == null)
             {
                 ControlChangedEnabled = true;
@@ -565,7 +566,7 @@ namespace MOD.Controls.Led
                 return;
             }
 
-            KeyValuePair<string, byte> value = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault(); var pattern = value.Key;
+            string pattern = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault().Key;
             if (pattern.Contains("Color Blending"))
             {
                 colorPicker.ToolTip = Properties.Resources.ResourceManager.GetString("ColorBlendingToolTip");
@@ -775,7 +776,7 @@ namespace MOD.Controls.Led
                 return;
             }
 
-            KeyValuePair<string, byte> value = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault(); var pattern = value.Key;
+            string pattern = (cboPatterns.SelectedItem as KeyValuePair<string, byte>?).GetValueOrDefault().Key;
             if (timingEnabledPatterns.Contains(pattern))
             {
                 int speed = (int)sldSpeed.Maximum + (int)sldSpeed.Minimum - (int)sldSpeed.Value;
