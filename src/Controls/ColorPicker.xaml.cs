@@ -189,9 +189,9 @@ namespace MOD.Controls
 			Canvas.SetTop(thumbHue, newY);
 
 			// Get RGB of color wheel bitmap that mathes the thumb's centre on the ring
-			int xx = (int)((xCenter + dx) * colorWheel.Source.Width / wheelLayout.ActualWidth);
-			int yy = (int)((yCenter + dy) * colorWheel.Source.Height / wheelLayout.ActualHeight);
-			CroppedBitmap selectedPixel = new CroppedBitmap(colorWheel.Source as BitmapSource, new Int32Rect(xx, yy, 1, 1));
+			int x = (int)((xCenter + dx) * colorWheel.Source.Width / wheelLayout.ActualWidth);
+			int y = (int)((yCenter + dy) * colorWheel.Source.Height / wheelLayout.ActualHeight);
+			CroppedBitmap selectedPixel = new CroppedBitmap(colorWheel.Source as BitmapSource, new Int32Rect(x, y, 1, 1));
 			byte[] pixels = new byte[4];
 			selectedPixel.CopyPixels(pixels, 4, 0);
 
@@ -312,27 +312,26 @@ namespace MOD.Controls
 		private void colorWheel_MouseDown(object sender, MouseButtonEventArgs e)
 		{
 			Point current = e.GetPosition(canvas);
-			// These hold the full size. Every use halves them to get the centre.
-			double yCenter = wheelLayout.ActualHeight;
-			double xCenter = wheelLayout.ActualWidth;
+			double height = wheelLayout.ActualHeight;
+			double width = wheelLayout.ActualWidth;
 			double xRes;
 			double yRes;
-			double xDif = Math.Abs(xCenter / 2 - current.X);
+			double xDif = Math.Abs(width / 2 - current.X);
 			// Only the angle is kept, so any click maps to the ring at wheelRadius. The signs are
 			// restored below by quadrant.
-			double arcTan = Math.Atan(Math.Abs(yCenter / 2 - current.Y) / xDif);
+			double arcTan = Math.Atan(Math.Abs(height / 2 - current.Y) / xDif);
 			xRes = wheelRadius * Math.Cos(arcTan);
 			yRes = wheelRadius * Math.Sin(arcTan);
 
-			if (current.Y < yCenter / 2)
-				yRes = yCenter / 2 - yRes;
+			if (current.Y < height / 2)
+				yRes = height / 2 - yRes;
 			else
-				yRes = yCenter / 2 + yRes;
+				yRes = height / 2 + yRes;
 
-			if (current.X < xCenter / 2)
-				xRes = xCenter / 2 - xRes;
+			if (current.X < width / 2)
+				xRes = width / 2 - xRes;
 			else
-				xRes = xCenter / 2 + xRes;
+				xRes = width / 2 + xRes;
 
 			// Any exception in here is swallowed, and the thumbs are still shown afterwards.
 			try
