@@ -35,9 +35,8 @@ namespace MOD.Controls
 
             if (module.HasLeds)
             {
-                var led_color = module.Leds.Color;
                 // Painted as a colour change is, so zero alpha shows the rainbow brush.
-                Leds_ColorChanged(led_color);
+                Leds_ColorChanged(module.Leds.Color);
 
                 module.Leds.ColorChanged += Leds_ColorChanged;
             }

@@ -18,12 +18,12 @@ namespace MOD.Controls {
         public T4 RAS { get; }
         public T5 RP { get; }
 
-        public TimingRow(T1 i1, T2 i2, T3 i3, T4 i4, T5 i5) {
-            this.Speed = i1;
-            this.CL = i2;
-            this.RCD = i3;
-            this.RAS = i4;
-            this.RP = i5;
+        public TimingRow(T1 speed, T2 cl, T3 rcd, T4 ras, T5 rp) {
+            this.Speed = speed;
+            this.CL = cl;
+            this.RCD = rcd;
+            this.RAS = ras;
+            this.RP = rp;
         }
     }
 
@@ -59,21 +59,21 @@ namespace MOD.Controls {
 
                 // Select is deferred, so the module's timings are read when the grid enumerates
                 // them, not here.
-                var jedec = module.Spd.Jedec.Timing.Select(jedec1 => new TimingRow<double, int, int, int, int>(jedec1.Clock, jedec1.CAS, jedec1.RCD, jedec1.RAS, jedec1.RPD));
+                var jedec = module.Spd.Jedec.Timing.Select(timing => new TimingRow<double, int, int, int, int>(timing.Clock, timing.CAS, timing.RCD, timing.RAS, timing.RPD));
                 dgJedec.ItemsSource = jedec;
 
                 if (module.Spd.SupportsXmp) {
-                    var xmp1 = module.Spd.XmpCertified.Timing.Select(profile => new TimingRow<double, int, int, int, int>(profile.Clock, profile.CAS, profile.RCD, profile.RAS, profile.RPD));
-                    dgXmp.ItemsSource = xmp1;
+                    var xmpCertified = module.Spd.XmpCertified.Timing.Select(profile => new TimingRow<double, int, int, int, int>(profile.Clock, profile.CAS, profile.RCD, profile.RAS, profile.RPD));
+                    dgXmp.ItemsSource = xmpCertified;
                     // Count() runs the query a second time; Hidden keeps the layout space of an
                     // empty section.
-                    headerXmp.Visibility = dgXmp.Visibility = xmp1.Count() > 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+                    headerXmp.Visibility = dgXmp.Visibility = xmpCertified.Count() > 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
 
                     // Extreme profiles whose clock is infinite are left out, and the section hides
                     // if none remain.
-                    var xmp2 = module.Spd.XmpExtreme.Timing.Where(profile => !double.IsInfinity(profile.Clock)).Select(profile => new TimingRow<double, int, int, int, int>(profile.Clock, profile.CAS, profile.RCD, profile.RAS, profile.RPD));
-                    dgExtreme.ItemsSource = xmp2;
-                    headerExtreme.Visibility = dgExtreme.Visibility = xmp2.Count() > 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+                    var xmpExtreme = module.Spd.XmpExtreme.Timing.Where(profile => !double.IsInfinity(profile.Clock)).Select(profile => new TimingRow<double, int, int, int, int>(profile.Clock, profile.CAS, profile.RCD, profile.RAS, profile.RPD));
+                    dgExtreme.ItemsSource = xmpExtreme;
+                    headerExtreme.Visibility = dgExtreme.Visibility = xmpExtreme.Count() > 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
                 } else {
                     headerXmp.Visibility = dgXmp.Visibility = System.Windows.Visibility.Hidden;
                     headerExtreme.Visibility = dgExtreme.Visibility = System.Windows.Visibility.Hidden;
